@@ -16,9 +16,9 @@ namespace DALTAVO.Core.PersistenceHelper
             get
             {
                 var fullPath = Assembly.GetExecutingAssembly().CodeBase;
-                if (fullPath.StartsWith(@"file:\"))
+                if (fullPath.StartsWith(@"file:"))
                 {
-                    fullPath = fullPath.Substring(8);
+                    fullPath = new Uri(fullPath).LocalPath;
                 }
 
                 return Path.GetDirectoryName(fullPath);

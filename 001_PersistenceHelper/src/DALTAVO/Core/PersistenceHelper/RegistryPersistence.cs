@@ -11,7 +11,7 @@ namespace DALTAVO.Core.PersistenceHelper
         /// <summary>
         /// Constant string for where the default application settings are held
         /// </summary>
-        private const string RegistryRoot = @"Software\Innovative Market Analysis\MetaStock\";
+        private const string RegistryRoot = @"Software\metastock\Settings\";
 
         /// <summary>
         /// Constants instance
@@ -254,7 +254,7 @@ namespace DALTAVO.Core.PersistenceHelper
         {
             get
             {
-                return @"Software\metastock\Settings\";
+                return RegistryRoot;
             }
         }
 

@@ -1,0 +1,28 @@
+namespace DALTAVO.Core.PersistenceHelper
+{
+    /// <summary>
+    /// Strings used to build and guard type descriptions.
+    /// </summary>
+    internal static class InfrastructureStrings
+    {
+        /// <summary>
+        /// Separates a type's name from its assembly's name in an assembly-qualified name.
+        /// </summary>
+        public const string AssemblyNameSuffix = ", ";
+
+        /// <summary>
+        /// Suffix of an array type's name.
+        /// </summary>
+        public const string SatisfiedConnectionTypeID = "[]";
+
+        /// <summary>
+        /// Suffix of a pointer type's name.
+        /// </summary>
+        public const string SatisfiedObjectContextTypeID = "*";
+
+        /// <summary>
+        /// Message when the name of a wrapped type description is set.
+        /// </summary>
+        public const string CannotSetPropertyContainerTypeName = "The name of a wrapped type description cannot be set.";
+    }
+}
