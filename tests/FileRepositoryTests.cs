@@ -67,6 +67,7 @@ namespace Security.Tests
             Assert.Equal(new[] { daily, weekly }, templates.Skip(1).Select(t => t.Key).OrderBy(k => k));
             Assert.Same(ChartTemplate.Default, repository.GetContent(null));
             Assert.Equal(daily, repository.GetContent(daily).Key);
+            Assert.Equal(daily, new ChartTemplateDefaultRepository(new ChartTemplateRepositoryConfig(this.folder + Path.DirectorySeparatorChar)).GetContent(daily).Key);
             Assert.Throws<KeyNotFoundException>(() => repository.GetContent(outside));
             Assert.Throws<ArgumentException>(() => new ChartTemplateRepositoryConfig(string.Empty));
             File.Delete(outside);
@@ -77,13 +78,17 @@ namespace Security.Tests
         {
             var repository = new ChartTemplateDefaultRepository(new ChartTemplateRepositoryConfig(this.folder));
             var changes = new BlockingCollection<ContentChangedEventArgs<ChartTemplate>>();
+            var keys = new ConcurrentQueue<string>();
             repository.ContentUpdated += (sender, e) => changes.Add(e);
+            repository.ContentUpdated += (sender, e) => keys.Enqueue(e.ChangedItems.Single().Key);
             repository.Initialize();
 
+            var notes = this.CreateFile("Notes.txt");
             var path = this.CreateFile("Created.mwt");
             Assert.True(WaitFor(changes, ContentChangeType.Add, path));
             File.Delete(path);
             Assert.True(WaitFor(changes, ContentChangeType.Remove, path));
+            Assert.DoesNotContain(notes, keys);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ namespace Security.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
     using System.Runtime.Serialization;
     using System.Text;
 
@@ -130,15 +131,57 @@ namespace Security.Tests
             var stored = new byte[] { 0x05, (byte)length, (byte)(length >> 8) }.Concat(xml).ToArray();
             Assert.Equal("stored", DataContractByteSerializer.DeserializeObjectCompressed<string>(stored));
 
+            // The same block from a stream that gives one byte a read.
+            var output = new MemoryStream();
+            Inflater.CopyTo(new TrickleStream(stored), output);
+            Assert.Equal(xml, output.ToArray());
+
+            // A stored block longer than the window, then a fixed block that repeats its last byte three times.
+            var data = Enumerable.Range(0, 40000).Select(i => (byte)(i % 251)).ToArray();
+            var tail = "1" + "100" + "0000001" + "00000" + "0000000";
+            var longStored = new byte[] { 0x04, (byte)(data.Length ^ 0x4AD0), (byte)((data.Length ^ 0x4AD0) >> 8) }.Concat(data).Concat(Pack(tail)).ToArray();
+            var buffer = new byte[data.Length + 3];
+            Assert.Equal(buffer.Length, new Inflater.InflateState(new MemoryStream(longStored)).Read(buffer, 0, buffer.Length));
+            Assert.Equal(new byte[] { 90, 90, 90 }, buffer.Skip(data.Length));
+
             // Fixed block: literal 'A', then length symbol 257 with distance symbol 30, which carries no distance.
-            var bits = "1" + "100" + "01110001" + "0000001" + "11110";
-            var outside = new byte[(bits.Length + 7) / 8];
+            var outside = Pack("1" + "100" + "01110001" + "0000001" + "11110");
+            Assert.Throws<InvalidDataException>(() => DataContractByteSerializer.DeserializeObjectCompressed<string>(outside));
+        }
+
+        [Fact]
+        public void TypeDescriptionsResolveAndTheBinderMatchesMembers()
+        {
+            var element = new TypeSpec(typeof(int).FullName) { Scope = new StringHolder(typeof(int).Assembly.FullName) };
+            Assert.Equal(typeof(int[]), TypeResolver.ResolveType(new ArrayTypeSpec(element)));
+            Assert.Equal(typeof(int).MakePointerType(), TypeResolver.ResolveType(new PointerTypeSpec(element)));
+
+            var flags = BindingFlags.Public | BindingFlags.Static;
+            object state;
+            var binder = new TypeMatchBinder(typeof(bool));
+            Assert.Equal(typeof(string).GetField("Empty"), binder.BindToField(flags, typeof(string).GetFields(flags), "text", null));
+            Assert.Equal(typeof(string).GetField("Empty"), binder.BindToField(flags, typeof(string).GetFields(flags), null, null));
+            Assert.Equal(typeof(string).GetProperty("Length"), binder.SelectProperty(flags, typeof(string).GetProperties(), typeof(int), Type.EmptyTypes, null));
+            var args = new object[] { null };
+            Assert.Equal(typeof(string).GetMethod("IsNullOrEmpty"), binder.BindToMethod(flags, new MethodBase[] { typeof(string).GetMethod("IsNullOrEmpty") }, ref args, null, null, null, out state));
+
+            args = new object[] { "a", 2 };
+            var repeat = new TypeMatchBinder(typeof(IEnumerable<string>), new[] { typeof(string) }).BindToMethod(flags, typeof(Enumerable).GetMethods(flags), ref args, null, null, null, out state);
+            Assert.Equal(new[] { "a", "a" }, (IEnumerable<string>)repeat.Invoke(null, args));
+        }
+
+        /// <summary>
+        /// Packs bits, given first to last as '0' and '1', into bytes from each byte's lowest bit.
+        /// </summary>
+        private static byte[] Pack(string bits)
+        {
+            var bytes = new byte[(bits.Length + 7) / 8];
             for (var i = 0; i < bits.Length; i++)
             {
-                outside[i / 8] |= (byte)((bits[i] - '0') << (i % 8));
+                bytes[i / 8] |= (byte)((bits[i] - '0') << (i % 8));
             }
 
-            Assert.Throws<InvalidDataException>(() => DataContractByteSerializer.DeserializeObjectCompressed<string>(outside));
+            return bytes;
         }
 
         /// <summary>
@@ -159,6 +202,22 @@ namespace Security.Tests
         {
             new PersistenceHelper(new RegistryPersistence(new PersistenceConstants()));
             return PersistenceHelper.Instance;
+        }
+
+        /// <summary>
+        /// Gives at most one byte a read, as a network stream may.
+        /// </summary>
+        private sealed class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] bytes)
+                : base(bytes)
+            {
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 1));
+            }
         }
     }
 }

@@ -88,7 +88,7 @@ internal sealed class TypeMatchBinder : Binder
         for (int i = 0; i < match.Length; ++i)
         {
             FieldInfo m = match[i];
-            if (m.GetType().Equals(value.GetType()))
+            if (value == null ? !m.FieldType.IsValueType || Nullable.GetUnderlyingType(m.FieldType) != null : m.FieldType.Equals(value.GetType()))
             {
                 return m;
             }
@@ -110,11 +110,24 @@ internal sealed class TypeMatchBinder : Binder
                 continue;
             }
 
-            ParameterInfo[] parameterCollection = m.GetParameters();
+            MethodBase bound = m;
+            if (_isGeneric)
+            {
+                try
+                {
+                    bound = ((MethodInfo)m).MakeGenericMethod(_mTypeCollection);
+                }
+                catch (System.Exception)
+                {
+                    continue;
+                }
+            }
+
+            ParameterInfo[] parameterCollection = bound.GetParameters();
 
             if (ParameterValuesValid(parameterCollection, args))
             {
-                return m;
+                return bound;
             }
         }
 
@@ -199,7 +212,7 @@ internal sealed class TypeMatchBinder : Binder
     {
         foreach (PropertyInfo pi in match)
         {
-            if (pi.GetType().Equals(returnType))
+            if (pi.PropertyType.Equals(returnType))
             {
                 if (ParameterParametersMatch(pi.GetIndexParameters(), indexes))
                 {
@@ -223,7 +236,13 @@ internal sealed class TypeMatchBinder : Binder
         // see if all params are valid
         for (int i = 0; i < parameterCollection.Length; ++i)
         {
-            if (!(parameterCollection[i].ParameterType.Equals(args[i].GetType())))
+            if (args[i] == null)
+            {
+                // null fits any parameter that can hold it
+                if (parameterCollection[i].ParameterType.IsValueType && Nullable.GetUnderlyingType(parameterCollection[i].ParameterType) == null)
+                    return false;
+            }
+            else if (!(parameterCollection[i].ParameterType.Equals(args[i].GetType())))
                 return false;
         }
         return true;

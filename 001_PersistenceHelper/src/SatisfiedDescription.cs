@@ -27,7 +27,7 @@ internal sealed class ArrayTypeSpec : WrappedTypeSpec
     {
         get
         {
-            return base.Name + InfrastructureStrings.AssemblyNameSuffix + this.Scope.Value;
+            return this.Name + InfrastructureStrings.AssemblyNameSuffix + this.Scope.Value;
         }
     }
 }
@@ -58,7 +58,7 @@ internal sealed class PointerTypeSpec : WrappedTypeSpec
     {
         get
         {
-            return base.Name + InfrastructureStrings.AssemblyNameSuffix + this.Scope.Value;
+            return this.Name + InfrastructureStrings.AssemblyNameSuffix + this.Scope.Value;
         }
     }
 

@@ -144,7 +144,7 @@ internal sealed class Inflater
                 if (storedRemaining > 0)
                 {
                     int length = Math.Min(count, storedRemaining);
-                    reader.ReadRaw(buffer, offset, length);
+                    length = reader.ReadRaw(buffer, offset, length);
                     window.Write(buffer, offset, length);
                     storedRemaining -= length;
                     count -= length;
@@ -432,13 +432,14 @@ internal sealed class Inflater
 
         /// <summary>
         /// Reads straight from the stream and is only valid after AlignToByte; fewer bytes than
-        /// count may come back.
+        /// count may come back, and the number read is returned.
         /// </summary>
-        internal void ReadRaw(byte[] buffer, int offset, int count) 
+        internal int ReadRaw(byte[] buffer, int offset, int count) 
         {
             int read = this.stream.Read(buffer, offset, count);
                 
             this.position += read << 3;
+            return read;
         }
     }
 
@@ -470,10 +471,10 @@ internal sealed class Inflater
         {
             totalWritten += count;
 
-            // A write as long as the window keeps only its first size bytes and restarts at zero.
+            // A write as long as the window keeps only its last size bytes and restarts at zero.
             if (count >= size)
             {
-                Array.Copy(data, offset, buffer, 0, size);
+                Array.Copy(data, offset + count - size, buffer, 0, size);
                 position = 0;
                 return;
             }

@@ -28,8 +28,8 @@ namespace DALTAVO.Infrastructure.FileRepository
         }
         public void Initialize()
         {
-            // An empty filter watches every file, not only the .mwt mask used for reading.
-            fileSystemWatcher = new FileSystemWatcher(repositoryPath, string.Empty);
+            // Watches only the .mwt mask used for reading.
+            fileSystemWatcher = new FileSystemWatcher(repositoryPath, MaskMWT);
 
             fileSystemWatcher.IncludeSubdirectories = false;
 
@@ -74,10 +74,10 @@ namespace DALTAVO.Infrastructure.FileRepository
 
             if (File.Exists(key))
             {
-                // Only files directly in the repository folder are accepted; trailing backslashes
+                // Only files directly in the repository folder are accepted; trailing separators
                 // are trimmed so "C:\T\" and "C:\T" compare equal.
-                if (string.Compare(Path.GetDirectoryName(Path.GetFullPath(key)).TrimEnd(new char[] { '\\' }),
-                    Path.GetFullPath(repositoryPath).TrimEnd(new char[] { '\\' }),
+                if (string.Compare(Path.GetDirectoryName(Path.GetFullPath(key)).TrimEnd(new char[] { '\\', Path.DirectorySeparatorChar }),
+                    Path.GetFullPath(repositoryPath).TrimEnd(new char[] { '\\', Path.DirectorySeparatorChar }),
                     StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
                     return new ChartTemplate(key);

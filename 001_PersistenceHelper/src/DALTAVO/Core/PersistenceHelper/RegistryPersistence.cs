@@ -67,6 +67,7 @@ namespace DALTAVO.Core.PersistenceHelper
             var baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
             var subKeyWithValue = baseKey.CreateSubKey(writeKey);
             subKeyWithValue.SetValue(name, values, RegistryValueKind.Binary);
+            subKeyWithValue.Close();
             baseKey.Close();
         }
 
@@ -83,6 +84,7 @@ namespace DALTAVO.Core.PersistenceHelper
                 if (targetSubKey != null)
                 {
                     readValue = (int)targetSubKey.GetValue(name, defaultValue);
+                    targetSubKey.Close();
                 }
             }
             catch
@@ -106,6 +108,7 @@ namespace DALTAVO.Core.PersistenceHelper
                 if (targetSubKey != null)
                 {
                     readValue = (long)targetSubKey.GetValue(name, defaultValue);
+                    targetSubKey.Close();
                 }
             }
             catch
@@ -129,6 +132,7 @@ namespace DALTAVO.Core.PersistenceHelper
                 if (targetSubKey != null)
                 {
                     readValue = (string)targetSubKey.GetValue(name, defaultValue);
+                    targetSubKey.Close();
                 }
             }
             catch
@@ -157,6 +161,7 @@ namespace DALTAVO.Core.PersistenceHelper
                 if (targetSubKey != null)
                 {
                     readValue = (byte[])targetSubKey.GetValue(name, defaultValue);
+                    targetSubKey.Close();
                 }
             }
             catch
@@ -324,6 +329,7 @@ namespace DALTAVO.Core.PersistenceHelper
             var baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
             var subKeyWithValue = baseKey.CreateSubKey(writeKey);
             subKeyWithValue.SetValue(name, value, valueKind);
+            subKeyWithValue.Close();
             baseKey.Close();
         }
 
