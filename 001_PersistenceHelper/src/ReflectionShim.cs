@@ -12,13 +12,13 @@ sealed class TypeResolver
 
     internal static Type ResolveType(TypeSpec baseType)
     {
-        Object obj;
+        Type resolvedType;
 
         Type incomingType = Type.GetType(baseType.QualifiedName);
         if (incomingType == null)
         {
-            obj = Type.GetType(baseType.Name);
-            if (obj == null)
+            resolvedType = Type.GetType(baseType.Name);
+            if (resolvedType == null)
             {
                 if (baseType.Name != "System.Data")
                 {
@@ -31,10 +31,10 @@ sealed class TypeResolver
         else
         {
 
-            obj = incomingType;
+            resolvedType = incomingType;
         }
 
-        return (Type)obj;
+        return resolvedType;
     }
 
     internal static Type[] ResolveTypes(TypeSpec[] baseTypes)
@@ -50,9 +50,9 @@ sealed class TypeResolver
 
     static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
     {
-        Assembly satAssembly = typeof(TypeResolver).Assembly;
-        if (args.Name == satAssembly.FullName)
-            return satAssembly;
+        Assembly ownAssembly = typeof(TypeResolver).Assembly;
+        if (args.Name == ownAssembly.FullName)
+            return ownAssembly;
         else
             return null;
     }
@@ -61,24 +61,24 @@ sealed class TypeResolver
 internal sealed class TypeMatchBinder : Binder
 {
     #region Private members
-    Type _pType;
-    Type[] _mTypeCollection;
+    Type _returnType;
+    Type[] _genericArguments;
     bool _isGeneric;
     #endregion
     #region Constructors
-    public TypeMatchBinder(Type pType)
+    public TypeMatchBinder(Type returnType)
         : base()
     {
-        _pType = pType;
+        _returnType = returnType;
 
     }
 
-    public TypeMatchBinder(Type pType, Type[] mTypeCollection)
+    public TypeMatchBinder(Type returnType, Type[] genericArguments)
         : base()
     {
-        _pType = pType;
-        _mTypeCollection = mTypeCollection;
-        _isGeneric = mTypeCollection != null && mTypeCollection.Length > 0;
+        _returnType = returnType;
+        _genericArguments = genericArguments;
+        _isGeneric = genericArguments != null && genericArguments.Length > 0;
     }
     #endregion
 
@@ -115,7 +115,7 @@ internal sealed class TypeMatchBinder : Binder
             {
                 try
                 {
-                    bound = ((MethodInfo)m).MakeGenericMethod(_mTypeCollection);
+                    bound = ((MethodInfo)m).MakeGenericMethod(_genericArguments);
                 }
                 catch (System.Exception)
                 {
@@ -170,7 +170,7 @@ internal sealed class TypeMatchBinder : Binder
                 continue;
             }
 
-            if (_isGeneric && (m.GetGenericArguments().Length != _mTypeCollection.Length))
+            if (_isGeneric && (m.GetGenericArguments().Length != _genericArguments.Length))
             {
                 continue;
             }
@@ -182,7 +182,7 @@ internal sealed class TypeMatchBinder : Binder
                 {
                     try
                     {
-                        m = mi = mi.MakeGenericMethod(_mTypeCollection);
+                        m = mi = mi.MakeGenericMethod(_genericArguments);
                     }
                     catch (System.Exception)
                     {
@@ -190,7 +190,7 @@ internal sealed class TypeMatchBinder : Binder
                     }
                 }
 
-                if (!mi.ReturnType.Equals(_pType))
+                if (!mi.ReturnType.Equals(_returnType))
                 {
                     continue;
                 }
@@ -198,7 +198,7 @@ internal sealed class TypeMatchBinder : Binder
 
 
 
-            if (ParameterParametersMatch(m.GetParameters(), types))
+            if (ParameterTypesMatch(m.GetParameters(), types))
             {
                 return m;
             }
@@ -214,7 +214,7 @@ internal sealed class TypeMatchBinder : Binder
         {
             if (pi.PropertyType.Equals(returnType))
             {
-                if (ParameterParametersMatch(pi.GetIndexParameters(), indexes))
+                if (ParameterTypesMatch(pi.GetIndexParameters(), indexes))
                 {
                     return pi;
                 }
@@ -251,7 +251,7 @@ internal sealed class TypeMatchBinder : Binder
     /// <summary>
     /// Check the base types are congruent with each other
     /// </summary>
-    private static bool ParameterParametersMatch(ParameterInfo[] parameterCollection, Type[] types)
+    private static bool ParameterTypesMatch(ParameterInfo[] parameterCollection, Type[] types)
     {
         if (parameterCollection.Length != types.Length)
             return false;
