@@ -19,7 +19,7 @@ internal sealed class ArrayTypeSpec : WrappedTypeSpec
     {
         get
         {
-            return base.Name + InfrastructureStrings.SatisfiedConnectionTypeID;
+            return base.Name + InfrastructureStrings.ArrayTypeNameSuffix;
         }
     }
 
@@ -50,7 +50,7 @@ internal sealed class PointerTypeSpec : WrappedTypeSpec
     {
         get
         {
-            return base.Name + InfrastructureStrings.SatisfiedObjectContextTypeID;
+            return base.Name + InfrastructureStrings.PointerTypeNameSuffix;
         }
     }
 

@@ -66,7 +66,7 @@ internal abstract class WrappedTypeSpec : TypeSpec
 {
     private TypeSpec _parentDescription;
 
-    public new TypeSpec IsLocal
+    public TypeSpec ParentDescription
     {
         get { return _parentDescription; }
     }
@@ -74,7 +74,7 @@ internal abstract class WrappedTypeSpec : TypeSpec
     public override string Name
     {
         get { return _parentDescription.Name; }
-        set { throw new NotSupportedException(InfrastructureStrings.CannotSetPropertyContainerTypeName); }
+        set { throw new NotSupportedException(InfrastructureStrings.CannotSetWrappedTypeName); }
     }
 
     public override string QualifiedName

@@ -13,16 +13,16 @@ namespace DALTAVO.Core.PersistenceHelper
         /// <summary>
         /// Suffix of an array type's name.
         /// </summary>
-        public const string SatisfiedConnectionTypeID = "[]";
+        public const string ArrayTypeNameSuffix = "[]";
 
         /// <summary>
         /// Suffix of a pointer type's name.
         /// </summary>
-        public const string SatisfiedObjectContextTypeID = "*";
+        public const string PointerTypeNameSuffix = "*";
 
         /// <summary>
         /// Message when the name of a wrapped type description is set.
         /// </summary>
-        public const string CannotSetPropertyContainerTypeName = "The name of a wrapped type description cannot be set.";
+        public const string CannotSetWrappedTypeName = "The name of a wrapped type description cannot be set.";
     }
 }
