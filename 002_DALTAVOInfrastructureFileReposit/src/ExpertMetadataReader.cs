@@ -73,9 +73,9 @@ namespace DALTAVO.Infrastructure.FileRepository
                             // 2400.
                             int pos = i * FileLayout.RecordSize + FileLayout.HeaderOffset;
                             stream.Seek(pos, SeekOrigin.Begin);
-                            ExpertRecord ex = ReadStruct<ExpertRecord>(stream);
+                            ExpertRecord record = ReadStruct<ExpertRecord>(stream);
                             // A positive Int16 key always fits in ushort.
-                            experts.Add(new ExpertInfo((ushort)header.ExpertKeys[i], ex.Name));
+                            experts.Add(new ExpertInfo((ushort)header.ExpertKeys[i], record.Name));
                         }
                     }
                 }
